@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace Telririx.SmoothNooz.Web
+{
+    public partial class _Default : System.Web.UI.Page
+    {
+        /// <summary>
+        /// All page content comes from markup; no per-request setup is needed.
+        /// </summary>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telririx.SmoothNooz.Web
+{
+    public partial class _Default
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
