@@ -165,9 +165,7 @@ namespace Telririx.SmoothNooz.Web
             }
             catch (Exception exc)
             {
-                // Logs under the SelectByGuid name, so event-log entries from this method and
-                // SelectByGuid read alike.
-                EventLogHelper.RecordEvent(string.Format("SelectByGuid() Failed in DataSvc - strGuid = '{0}'", strGuid), System.Diagnostics.EventLogEntryType.Error);
+                EventLogHelper.RecordEvent(string.Format("SelectThumbsByGuid() Failed in DataSvc - strGuid = '{0}'", strGuid), System.Diagnostics.EventLogEntryType.Error);
                 EventLogHelper.RecordEvent(exc.Message, System.Diagnostics.EventLogEntryType.Error);
             }
 

@@ -1,0 +1,4 @@
+CREATE TABLE Batch (BatchGuid NVARCHAR(36) PRIMARY KEY, Title NVARCHAR(200), PublishDate DATETIME, IsAvailable BIT);
+CREATE TABLE Page (PageGuid NVARCHAR(36) PRIMARY KEY, BatchGuid NVARCHAR(36), PageNumber INT, DeepZoomSource NVARCHAR(260));
+CREATE TABLE Story (PageGuid NVARCHAR(36), StoryNumber INT, Headline NVARCHAR(400));
+CREATE TABLE Thumbnail (PageGuid NVARCHAR(36), ObjectId NVARCHAR(50), ImageUrl NVARCHAR(260));
