@@ -115,7 +115,6 @@ namespace Telririx.SmoothNooz.Web
         public SmoothNoozDBPage[] SelectByGuid(string strGuid, bool bInclStories)
         {
             SmoothNoozDBPage[] spp = null;
-            List<SmoothNoozDBPage> SPs = new List<SmoothNoozDBPage>();
 
             try
             {
@@ -147,7 +146,6 @@ namespace Telririx.SmoothNooz.Web
         public DbThumbnail[] SelectThumbsByGuid(string strGuid, string strObjectId)
         {
             DbThumbnail[] dbt = null;
-            List<SmoothNoozDBPage> SPs = new List<SmoothNoozDBPage>();
 
             try
             {
