@@ -65,7 +65,7 @@ namespace Telririx.SmoothNooz.Web
             }
             catch (Exception exc)
             {
-                EventLogHelper.RecordEvent(string.Format("GetLatestBatchGuids() Failed in DataSvc", ""), System.Diagnostics.EventLogEntryType.Error);
+                EventLogHelper.RecordEvent("GetLatestBatchGuids() Failed in DataSvc", System.Diagnostics.EventLogEntryType.Error);
                 EventLogHelper.RecordEvent(exc.Message, System.Diagnostics.EventLogEntryType.Error);
             }
 
